@@ -10,6 +10,7 @@ namespace digconsole
     {
         static void Main(string[] args)
         {
+            Encoding.RegisterProvider(CodePagesEncodingProvider.Instance);
             for (int i = 0; i < args.Length; i++)
             {
                 // Raw arguments are logged before validation, so bad invocations are recorded too.
@@ -60,15 +61,15 @@ namespace digconsole
                     SM110.WriteMessage("下发失败");
                 }
 
-                // Integer division never reaches 100 by itself, so the last line forces it. With 4
-                // lines the output is 0, 25, 50, 100. An empty file prints nothing.
+                // The percent counts the lines sent so far, and the last line prints 100. With 4
+                // lines the output is 25, 50, 75, 100. An empty file prints nothing.
                 if (i == lines.Count - 1)
                 {
                     Console.Write(string.Format("percent:{0}\n", 100));
                 }
                 else
                 {
-                    Console.Write(string.Format("percent:{0}\n", i * 100 / lines.Count));
+                    Console.Write(string.Format("percent:{0}\n", (i + 1) * 100 / lines.Count));
                 }
             }
             SM110.WriteMessage("下发结束");

@@ -394,9 +394,8 @@ namespace digconsole
                 using (StreamWriter writer = new StreamWriter(fs))
                 {
                     writer.BaseStream.Seek(0, SeekOrigin.End);
-                    // "hh" is the 12-hour clock with no AM/PM, so morning and evening entries
-                    // share times.
-                    string time = DateTime.Now.ToString("yyyy-MM-dd hh:mm:ss");
+                    // "HH" is the 24-hour clock, so morning and evening entries differ.
+                    string time = DateTime.Now.ToString("yyyy-MM-dd HH:mm:ss");
                     // The "\n" in the format plus WriteLine's own line ending leave a blank line
                     // after each entry.
                     writer.WriteLine("{0}\n", "[" + time + "]" + msg, DateTime.Now);
