@@ -1,0 +1,105 @@
+using System;
+using System.IO;
+using System.Runtime.InteropServices;
+using Xunit;
+
+// Each test drives one device through Module1 and reads what the stand-in device did from the
+// captured output.
+public unsafe class Module1Tests : IDisposable
+{
+    readonly TextWriter console = Console.Out;
+    readonly StringWriter output = new StringWriter();
+
+    public Module1Tests()
+    {
+        Console.SetOut(output);
+    }
+
+    public void Dispose()
+    {
+        Console.SetOut(console);
+        Environment.SetEnvironmentVariable("BIZSCALE_WEIGHT", null);
+    }
+
+    static sbyte* Text(string text)
+    {
+        return (sbyte*)Marshal.StringToCoTaskMemUTF8(text);
+    }
+
+    static string TempFile(string name)
+    {
+        string path = Path.Combine(Path.GetTempPath(), Path.GetRandomFileName() + name);
+        File.WriteAllText(path, name);
+        return path;
+    }
+
+    [Fact]
+    public void ScaleWeighsZeroesAndTares()
+    {
+        double weight;
+        int state;
+        int tare;
+        Environment.SetEnvironmentVariable("BIZSCALE_WEIGHT", "0.02");
+        Assert.Equal(0, Module1.InitScale());
+        Assert.Equal(0, Module1.GetCurrentWeight(&weight));
+        Assert.Equal(0.02, weight);
+        Assert.Equal(0, Module1.ZeroScale());
+
+        Environment.SetEnvironmentVariable("BIZSCALE_WEIGHT", "0.27");
+        Assert.Equal(0, Module1.GetCurrentWeightAndState(&weight, &state));
+        Assert.Equal((0.25, 0), (weight, state));
+        Assert.Equal(0, Module1.SetTare());
+        Assert.Equal(0, Module1.GetTare(&tare));
+        Assert.Equal(250, tare);
+
+        // The load is taken off with the tare still set: the net weight is below zero.
+        Environment.SetEnvironmentVariable("BIZSCALE_WEIGHT", "0.02");
+        Assert.Equal(0, Module1.GetScaleState(&state));
+        Assert.Equal(6, state);
+        Assert.Equal(0, Module1.SetTare());
+        Assert.Equal(0, Module1.GetTare(&tare));
+        Assert.Equal(0, tare);
+        Assert.Equal(255, Module1.GetScaleState(null));
+
+        Environment.SetEnvironmentVariable("BIZSCALE_WEIGHT", "16");
+        Assert.Equal(7, Module1.ZeroScale());
+        Assert.Equal(0, Module1.CloseScale());
+    }
+
+    [Fact]
+    public void DrawerOpensOnlyWhenInitialized()
+    {
+        Assert.Equal(255, Module1.OpenDrawer());
+        Assert.Equal(0, Module1.InitCashDrawer());
+        Assert.Equal(255, Module1.InitCashDrawer());
+        Assert.Equal(0, Module1.OpenDrawer());
+        Assert.Contains("CashDrawer opened", output.ToString());
+        Assert.Equal(0, Module1.CloseCashDrawer());
+    }
+
+    [Fact]
+    public void PrinterPrintsTextAndReportsAMissingBitmap()
+    {
+        Assert.Equal(255, Module1.PrintText(Text("before"), 1));
+        Assert.Equal(0, Module1.InitPrinter());
+        Assert.Equal(0, Module1.PrintText(Text("Net 0.25 kg"), 2));
+        Assert.Contains("Printer printed text \"Net 0.25 kg\"", output.ToString());
+        Assert.Equal(109, Module1.PrintBitmap(Text("missing.bmp")));
+        Assert.Equal(0, Module1.ClosePrinter());
+    }
+
+    [Fact]
+    public void DualPrinterSendsReceiptsToPrinter1AndLabelsToPrinter2()
+    {
+        string layout = TempFile("layout.bmp");
+        string image = TempFile("image.bmp");
+        Assert.Equal(0, Module1.InitDualPrinter());
+        Assert.Equal(255, Module1.InitDualPrinter());
+        Assert.Equal(0, Module1.DualPrinterPrintText(Text("Thank you"), 1));
+        Assert.Equal(0, Module1.DualPrinterSetLabelLayout(Text(layout)));
+        Assert.Equal(0, Module1.DualPrinterPrintImageOnLabel(Text(image)));
+        Assert.Equal(0, Module1.CloseDualPrinter());
+        Assert.Contains("Printer1 printed text \"Thank you\"", output.ToString());
+        Assert.Contains("Printer2 printed image " + image + " on label layout " + layout, output.ToString());
+    }
+}
