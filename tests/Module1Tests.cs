@@ -63,6 +63,8 @@ public unsafe class Module1Tests : IDisposable
 
         Environment.SetEnvironmentVariable("BIZSCALE_WEIGHT", "16");
         Assert.Equal(7, Module1.ZeroScale());
+        Assert.Equal(0, Module1.SetPriceCalculationMode(1));
+        Assert.Contains("Scale price calculation mode 1", output.ToString());
         Assert.Equal(0, Module1.CloseScale());
     }
 
@@ -78,14 +80,27 @@ public unsafe class Module1Tests : IDisposable
     }
 
     [Fact]
-    public void PrinterPrintsTextAndReportsAMissingBitmap()
+    public void PrinterPrintsTextFilesAndLabels()
     {
+        string file = TempFile("logo.bmp");
         Assert.Equal(255, Module1.PrintText(Text("before"), 1));
         Assert.Equal(0, Module1.InitPrinter());
+        Assert.Equal(0, Module1.SetPaperWidth(58));
         Assert.Equal(0, Module1.PrintText(Text("Net 0.25 kg"), 2));
-        Assert.Contains("Printer printed text \"Net 0.25 kg\"", output.ToString());
+        Assert.Equal(0, Module1.PrintBitmap(Text(file)));
+        Assert.Equal(0, Module1.PrintTextFile(Text(file), 0));
+        Assert.Equal(0, Module1.SetLabelLayout(Text(file)));
+        Assert.Equal(0, Module1.PrintImageOnLabel(Text(file)));
+        Assert.Equal(0, Module1.SetLearningMode());
         Assert.Equal(109, Module1.PrintBitmap(Text("missing.bmp")));
         Assert.Equal(0, Module1.ClosePrinter());
+        string shown = output.ToString();
+        Assert.Contains("Printer paper width 58", shown);
+        Assert.Contains("Printer printed text \"Net 0.25 kg\"", shown);
+        Assert.Contains("Printer printed bitmap " + file + " of 8 bytes, width as is, centre", shown);
+        Assert.Contains("Printer printed text file " + file + " at 1: logo.bmp", shown);
+        Assert.Contains("Printer printed image " + file + " on label layout " + file, shown);
+        Assert.Contains("Printer learning mode True", shown);
     }
 
     [Fact]
@@ -96,10 +111,12 @@ public unsafe class Module1Tests : IDisposable
         Assert.Equal(0, Module1.InitDualPrinter());
         Assert.Equal(255, Module1.InitDualPrinter());
         Assert.Equal(0, Module1.DualPrinterPrintText(Text("Thank you"), 1));
+        Assert.Equal(0, Module1.DualPrinterPrintBitmap(Text(image)));
         Assert.Equal(0, Module1.DualPrinterSetLabelLayout(Text(layout)));
         Assert.Equal(0, Module1.DualPrinterPrintImageOnLabel(Text(image)));
         Assert.Equal(0, Module1.CloseDualPrinter());
         Assert.Contains("Printer1 printed text \"Thank you\"", output.ToString());
+        Assert.Contains("Printer1 printed bitmap " + image + " of 9 bytes, width as is, left", output.ToString());
         Assert.Contains("Printer2 printed image " + image + " on label layout " + layout, output.ToString());
     }
 }
