@@ -45,11 +45,13 @@ namespace digconsole
 
             ArrayList lines = new ArrayList();
             // The file is read as GB2312, and each line becomes one product record.
-            StreamReader reader = new StreamReader(args[1], Encoding.GetEncoding("gb2312"));
-            while (!reader.EndOfStream)
+            using (StreamReader reader = new StreamReader(args[1], Encoding.GetEncoding("gb2312")))
             {
-                string line = reader.ReadLine();
-                lines.Add(line);
+                while (!reader.EndOfStream)
+                {
+                    string line = reader.ReadLine();
+                    lines.Add(line);
+                }
             }
 
             SM110.WriteMessage("开始下发");
