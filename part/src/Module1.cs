@@ -42,17 +42,15 @@ internal class Module1
 
 	internal static int SetTare()
 	{
-		int num = 1000;
 		BizScale instance = BizScale.GetInstance();
 		// Tare is compared in thousandths: a tare below 0.001 truncates to 0 and counts as no
 		// tare, so the call sets one; otherwise it clears the tare. This makes SetTare a toggle,
 		// and unlike its neighbours it does not initialize the scale first.
-		if ((int)(instance.GetCurrentTare() * checked((uint)num)) == 0)
+		if ((int)(instance.GetCurrentTare() * 1000) == 0)
 		{
-			double num2 = (double)instance.GetCurrentWeight();
 			// The current weight is written in thousandths, e.g. 0.250 becomes 250; a fraction
 			// below one thousandth is dropped.
-			instance.Tare = (int)(num2 * (double)num);
+			instance.Tare = (int)((double)instance.GetCurrentWeight() * 1000);
 		}
 		else
 		{
@@ -63,29 +61,21 @@ internal class Module1
 
 	internal unsafe static int GetTare(int* tare)
 	{
-		int num = 1000;
 		BizScale instance = BizScale.GetInstance();
 		if (!instance.IsInit)
 		{
 			instance.Initilize();
 		}
-		decimal currentTare = instance.GetCurrentTare();
-		// Checked conversion: a tare whose thousandths exceed int range throws instead of
-		// wrapping.
-		checked
-		{
-			decimal num2 = currentTare * (uint)num;
-			*tare = (int)num2;
-			return instance.ResultCode;
-		}
+		// A tare whose thousandths exceed int range throws instead of wrapping.
+		*tare = (int)(instance.GetCurrentTare() * 1000);
+		return instance.ResultCode;
 	}
 
 	internal unsafe static int GetCurrentWeight(double* weight)
 	{
 		// Neither this call nor GetCurrentWeightAndState initializes the scale, and both always
 		// return 0 whatever the device reports.
-		decimal currentWeight = BizScale.GetInstance().GetCurrentWeight();
-		*weight = (double)currentWeight;
+		*weight = (double)BizScale.GetInstance().GetCurrentWeight();
 		return 0;
 	}
 
