@@ -143,7 +143,7 @@ namespace digconsole
 
             [MarshalAs(UnmanagedType.I4)]
             public Int32 T_Bar_L_Data; // two ingredient label data. ( 0:1:2:3 )
-            [MarshalAs(UnmanagedType.ByValArray, SizeConst = 10), ]
+            [MarshalAs(UnmanagedType.ByValArray, SizeConst = 10)]
             public byte[] T_Bar_Fix_L_Data; // two ingredient fixed label data.
             [MarshalAs(UnmanagedType.I4)]
             public Int32 T_Bar_Flag; // two ingredient flag.
@@ -154,7 +154,7 @@ namespace digconsole
             [MarshalAs(UnmanagedType.I4)]
             public Int32 Prt_Bar_F1; // print barcode position.
 
-            [MarshalAs(UnmanagedType.ByValArray, SizeConst = 16), ]
+            [MarshalAs(UnmanagedType.ByValArray, SizeConst = 16)]
             public byte[] Last_Act_Date; // last admin account actor date.
             [MarshalAs(UnmanagedType.I4)]
             public Int32 Plu_Call_Low; // use single PLU call low byte special flag.
@@ -164,14 +164,14 @@ namespace digconsole
             [MarshalAs(UnmanagedType.I4)]
             public Int32 Apc_Date; // apc date.
 
-            [MarshalAs(UnmanagedType.ByValArray, SizeConst = 12), ]
+            [MarshalAs(UnmanagedType.ByValArray, SizeConst = 12)]
             public byte[] Ethernet_Addr; // ethenernet cmac address.
-            [MarshalAs(UnmanagedType.ByValArray, SizeConst = 12), ]
+            [MarshalAs(UnmanagedType.ByValArray, SizeConst = 12)]
             public byte[] Ip_Addr; // scale ip address.
 
             [MarshalAs(UnmanagedType.I4)]
             public Int32 Thermal_Hd_Usage_Ctr; // thermal hand component usage counter.
-            [MarshalAs(UnmanagedType.ByValArray, SizeConst = 4), ]
+            [MarshalAs(UnmanagedType.ByValArray, SizeConst = 4)]
             public byte[] Version_Num_Main; // scale firmware version.
 
             [MarshalAs(UnmanagedType.I4)]
@@ -325,8 +325,7 @@ namespace digconsole
             }
 
             PluFIle plu = new PluFIle();
-            // Assumed to set up the record's buffers, since the SetBytes calls below copy into
-            // them.
+            // Sets up the record's buffers, which the SetBytes calls below copy into.
             plu.Initialize();
             // Convert.ToInt32 throws on empty or non-numeric text. That exception is not caught
             // here, so it leaves sendPlu instead of returning false.
@@ -398,7 +397,7 @@ namespace digconsole
                     string time = DateTime.Now.ToString("yyyy-MM-dd HH:mm:ss");
                     // The "\n" in the format plus WriteLine's own line ending leave a blank line
                     // after each entry.
-                    writer.WriteLine("{0}\n", "[" + time + "]" + msg, DateTime.Now);
+                    writer.WriteLine("{0}\n", "[" + time + "]" + msg);
                     writer.Flush();
                 }
             }
